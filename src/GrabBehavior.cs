@@ -81,7 +81,7 @@ public class GrabBehavior : NetworkBehaviour
             {
                 Disconnect();
             }
-            if (Input.GetMouseButton(0) || !grabTarget)
+            if (Input.GetMouseButton(mouseIndex) || !grabTarget)
             {
                 mouseDelta = mousePos - transform.position;
                 SyncMouseDelta(mouseDelta);

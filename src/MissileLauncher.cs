@@ -90,7 +90,7 @@ public class MissileLauncher : NetworkBehaviour
     }
     public void ReconsileVelocities(Rigidbody a, Rigidbody b)
     {
-        Vector3 vel = (a.mass * a.velocity + b.mass * b.velocity) / 2;
+        Vector3 vel = (a.mass * a.velocity + b.mass * b.velocity) / (a.mass + b.mass);
         a.velocity = b.velocity = vel;
     }
 }
