@@ -89,7 +89,7 @@ public static class Scene0
         var force = g.AddComponent<ForceHandler>();
         force.rigbod = body;
         force.threshold = 0.4f;
-        var sync = Sync(g, body, 0.2f);
+        var sync = Sync(g, body, 0.05f);
         Grab(g, body, sync);
 
         var grab = g.AddComponent<GrabBehavior>();

@@ -147,7 +147,6 @@ namespace UnityEngine
         internal override bool IsDestroyed => destroyed || gameObject.destroyed;
         public Transform transform => gameObject.transform;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public bool CompareTag(string tag) => gameObject.CompareTag(tag);
     }
 
     // Position and scale only, relative to the parent; rotation is not kept.
