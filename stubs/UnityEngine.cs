@@ -17,8 +17,8 @@ namespace UnityEngine
         static readonly HashSet<(Rigidbody, Rigidbody)> touching = new HashSet<(Rigidbody, Rigidbody)>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
-        // The scene's active objects, for the start to print.
-        public static IEnumerable<T> Active<T>() =>
+        // The components of the scene's active objects, as the loop, the start and the tests read them.
+        public static List<T> Active<T>() =>
             objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToList();
 
         public static void Frame()
@@ -62,7 +62,7 @@ namespace UnityEngine
         // Every active Rigidbody is a circle of radius lossyScale.x / 2 in the XY plane.
         static void Physics()
         {
-            var bodies = Active<Rigidbody>().ToList();
+            var bodies = Active<Rigidbody>();
             foreach (var body in bodies) body.Step(Time.fixedDeltaTime);
             touching.RemoveWhere(p => !bodies.Contains(p.Item1) || !bodies.Contains(p.Item2));
             for (int i = 0; i < bodies.Count; i++)
