@@ -50,7 +50,7 @@ namespace FishNet.Managing
         public bool StartConnection() => ManagedObjects.StartClient();
     }
 
-    // Spawns the player prefab for the client that connects, owned by its connection.
+    // Names the player prefab that is spawned, owned by its connection, for the client that connects.
     public class PlayerSpawner : MonoBehaviour
     {
         public GameObject playerPrefab;
