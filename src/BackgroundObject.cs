@@ -15,7 +15,7 @@ public class BackgroundObject : MonoBehaviour
         {
             return;
         }
-        Vector3 nextPos = transform.position + velocity * Time.fixedDeltaTime;
+        Vector3 nextPos = transform.position + velocity * Time.deltaTime;
         Vector3 relPos = nextPos - RepeatObject.center.transform.position;
         // Adds the wrap offset from GetRepeatPos so the object stays inside the backgroundSize box
         // around the center.

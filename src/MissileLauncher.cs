@@ -1,6 +1,7 @@
 using FishNet.Connection;
 using FishNet.Managing;
 using FishNet.Object;
+using FishNet.Object.Synchronizing;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,6 +16,7 @@ public class MissileLauncher : NetworkBehaviour
     public Missile missilePrfb;
 
     public bool countAmo = true;
+    [SyncVar]
     public int amo = 10;
 
     void Update()
@@ -39,6 +41,10 @@ public class MissileLauncher : NetworkBehaviour
     [ServerRpc]
     public void LaunchMissile(Vector3 direction)
     {
+        if (countAmo && amo <= 0)
+        {
+            return;
+        }
         Missile newMissile = Instantiate(missilePrfb, transform.position + direction.normalized * distance, Quaternion.identity).GetComponent<Missile>();
         Spawn(newMissile.gameObject);
         Vector3 vel = direction.normalized * initialSpeed;
@@ -76,6 +82,10 @@ public class MissileLauncher : NetworkBehaviour
     }
     public void CatchMissile(Missile missile)
     {
+        if (!IsServer)
+        {
+            return;
+        }
         ReconsileVelocities(missile.rigbod, rigbod);
         missile.DespawnSelf();
         if (countAmo)

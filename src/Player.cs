@@ -61,7 +61,7 @@ public class Player : NetworkBehaviour
             if (PlayerManager.Instance.PlayerName != username && IsOwner)
             {
                 string name = PlayerManager.Instance.PlayerName;
-                character.SetName(name);
+                ChangeUserName(name);
             }
         }
     }

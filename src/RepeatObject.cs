@@ -21,7 +21,10 @@ public class RepeatObject : NetworkBehaviour
     public override void OnStartClient()
     {
         base.OnStartClient();
-        RandomizePos();
+        if(IsServer)
+        {
+            RandomizePos();
+        }
         all.Add(this);
     }
     public void RandomizePos()

@@ -31,13 +31,13 @@ public class SpeedColor : NetworkBehaviour {
         else col=center.red;
         if(line) {
             line.startColor=col.linear;
-            line.endColor=col.linear.linear;
+            line.endColor=col.linear;
         }
         if(sprite) sprite.color=col;
     }
 
-    public override void OnStopServer() {
-        base.OnStopServer();
+    public override void OnStopClient() {
+        base.OnStopClient();
         all.Remove(this);
     }
 }

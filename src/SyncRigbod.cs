@@ -58,7 +58,6 @@ public class SyncRigbod : NetworkBehaviour {
             double timePassed=TimeManager.TimePassed(TimeManager.Tick,ignoreStartTick);
             if(timePassed>=ignoreDuration) speakingConn=null;
             if(speakingConn!=null&&speakingConn!=respConn) return;
-            ignoreDuration=timePassed;
             speakingConn=respConn;
             ignoreStartTick=TimeManager.Tick;
         }

@@ -18,7 +18,7 @@ public class Token : NetworkBehaviour {
 
     public override void OnStartClient() {
         base.OnStartClient();
-        float fromOne=score/score;
+        float fromOne=score/minScore;
         float scale=Mathf.Sqrt(fromOne);
         transform.localScale=scale*transform.lossyScale.x*Vector3.one;
         rigbod.mass*=fromOne;

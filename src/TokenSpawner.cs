@@ -29,6 +29,7 @@ public class TokenSpawner : NetworkBehaviour {
 
     [ServerRpc(RequireOwnership=false)]
     public void SpawnTokens() {
+        if(!character.alive) return;
         foreach(float val in SetFromSum(character.score,tokenPrfb.minScore,tokenPrfb.maxScore)) {
             Token token=Instantiate(tokenPrfb.gameObject).GetComponent<Token>();
             float start=val;

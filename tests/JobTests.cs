@@ -108,7 +108,7 @@ public class JobTests
         token.rigbod.position = new Vector3(0.6f, 0);
         Game.Run("frames 1");
         Assert.Equal(5 + token.score, Game.Me.score);
-        Assert.Equal(1.1f, Game.Me.rigbod.mass, 4);
+        Assert.Equal(1 + 0.1f * token.score, Game.Me.rigbod.mass, 4);
         Assert.False(token);
     }
 
@@ -122,6 +122,9 @@ public class JobTests
         var buoy = Game.Find<Grabbable>("Buoy 1");
         buoy.rigbod.position = new Vector3(0.9f, 0);
         buoy.rigbod.velocity = new Vector3(-5, 0);
+        var second = Game.Find<Rigidbody>("Buoy 2");
+        second.position = new Vector3(-0.9f, 0);
+        second.velocity = new Vector3(5, 0);
         Game.Run("frames 1");
         Assert.False(me.gameObject.activeSelf || me.alive);
         Assert.Equal(12, Engine.Active<Token>().Where(t => t.gameObject.name == "Token(Clone)").Sum(t => t.score), 3);

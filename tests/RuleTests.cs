@@ -64,6 +64,7 @@ public class RuleTests
 
         launcher.amo = 0;
         Game.Run("press 0", "frames 1", "release 0", "frames 1");
+        launcher.LaunchMissile(new Vector3(1, 0));
         Assert.DoesNotContain(Engine.Active<Missile>(), m => m != missile);
     }
 
