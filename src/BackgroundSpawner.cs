@@ -33,7 +33,7 @@ public class BackgroundSpawner : MonoBehaviour
 
             for(int i = 0; i < count; i++)
             {
-                BackgroundObject obj = Instantiate(prefab).GetComponent<BackgroundObject>();
+                BackgroundObject obj = Instantiate(prefab);
                 obj.transform.parent = transform;
                 // The forward offset puts objects one unit behind the plane of the center.
                 obj.transform.position = RepeatObject.RandomPos() * boxSize + Vector3.forward;

@@ -95,7 +95,6 @@ public class GrabBehavior : NetworkBehaviour
             }
             else
             {
-                Vector3 mouseDelta = this.mouseDelta;
                 handPos = Vector3.Lerp(handPos, mouseDelta, mouseSyncSpeed * Time.deltaTime);
             }
         }

@@ -32,9 +32,8 @@ public class GrabbingArm : NetworkBehaviour
     }
     public void Run()
     {
-        Vector3 lineEnd, startPos;
-        startPos = Vector3.zero;
-        line.SetPosition(0, startPos);
+        Vector3 lineEnd;
+        line.SetPosition(0, Vector3.zero);
 
         if (grabBhvr.mouseDelta == Vector3.zero)
         {

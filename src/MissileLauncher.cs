@@ -45,7 +45,7 @@ public class MissileLauncher : NetworkBehaviour
         {
             return;
         }
-        Missile newMissile = Instantiate(missilePrfb, transform.position + direction.normalized * distance, Quaternion.identity).GetComponent<Missile>();
+        Missile newMissile = Instantiate(missilePrfb, transform.position + direction.normalized * distance, Quaternion.identity);
         Spawn(newMissile.gameObject);
         Vector3 vel = direction.normalized * initialSpeed;
         newMissile.rigbod.velocity = rigbod.velocity + vel;

@@ -27,7 +27,7 @@ public class SpeedColor : NetworkBehaviour {
 
     public void DoColor() {
         Color col;
-        if(center.forceHandler.TestForce(rigbod,default(Vector3))) col=center.blue;
+        if(center.forceHandler.TestForce(rigbod)) col=center.blue;
         else col=center.red;
         if(line) {
             line.startColor=col.linear;

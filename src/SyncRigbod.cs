@@ -38,9 +38,8 @@ public class SyncRigbod : NetworkBehaviour {
         if(LocalConnection==respConn||serverOnly&&!IsServer) return;
 
         vel=newVelocity;
-        float timePassed=(float)(TimeManager.Tick-ranOnTick)*1f/TimeManager.TickRate;
-        Vector3 virtualPos;
-        virtualPos=pos+newVelocity*timePassed;
+        float timePassed=(float)(TimeManager.Tick-ranOnTick)/TimeManager.TickRate;
+        Vector3 virtualPos=pos+newVelocity*timePassed;
         if(RepeatObject.center) virtualPos=RepeatObject.GetVirtualPos(RepeatObject.center.transform.position,virtualPos);
         this.pos=virtualPos;
         tick=TimeManager.Tick;

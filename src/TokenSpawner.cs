@@ -32,11 +32,10 @@ public class TokenSpawner : NetworkBehaviour {
         if(!character.alive) return;
         foreach(float val in SetFromSum(character.score,tokenPrfb.minScore,tokenPrfb.maxScore)) {
             Token token=Instantiate(tokenPrfb.gameObject).GetComponent<Token>();
-            float start=val;
             token.transform.position=transform.position;
             Vector3 rand=Random.insideUnitCircle*maxInitVel;
             token.rigbod.velocity=rigbod.velocity+rand;
-            token.score=start;
+            token.score=val;
             Spawn(token.gameObject);
         }
         character.score=startScore;
