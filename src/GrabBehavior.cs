@@ -172,7 +172,7 @@ public class GrabBehavior : NetworkBehaviour
     public Grabbable FindGrabTarget(Vector3 pos)
     {
         float min = grabRadius;
-        Grabbable closestBuoy = null;
+        Grabbable closest = null;
         foreach (Grabbable g in Grabbable.all)
         {
             if (g.rigbod == rigbod) continue;
@@ -181,10 +181,10 @@ public class GrabBehavior : NetworkBehaviour
             if (distance <= min)
             {
                 min = distance;
-                closestBuoy = g;
+                closest = g;
             }
         }
-        return closestBuoy;
+        return closest;
     }
 
     public Vector3 MutualVelocity(Rigidbody a, Rigidbody b)

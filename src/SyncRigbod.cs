@@ -19,7 +19,7 @@ public class SyncRigbod : NetworkBehaviour {
 
     public override void OnStartServer() {
         base.OnStartServer();
-        RandomizePos();
+        RandomizeVel();
     }
 
     private void Update() {
@@ -70,10 +70,10 @@ public class SyncRigbod : NetworkBehaviour {
     }
 
     private void OnEnable() {
-        if(IsSpawned&&IsServer) RandomizePos();
+        if(IsSpawned&&IsServer) RandomizeVel();
     }
 
-    public void RandomizePos() {
+    public void RandomizeVel() {
         if(randomVel) {
             rigbod.velocity=Random.insideUnitCircle*maxVel;
             Sync(true);
